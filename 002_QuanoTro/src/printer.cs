@@ -1,6 +1,7 @@
 #nullable disable
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 
@@ -124,7 +125,9 @@ namespace QuanoTro
 
             // Must be set before paper sizes are listed, because PaperSizes belongs to the
             // selected printer.
-            printDocument1.PrinterSettings.PrinterName = nazwa;//używana drukarka 
+            // With no name stored the document keeps the system's default printer.
+            if (nazwa != "")
+                printDocument1.PrinterSettings.PrinterName = nazwa;//używana drukarka 
 
             //paperType
             foreach (PaperSize ps in printDocument1.DefaultPageSettings.PrinterSettings.PaperSizes)
@@ -267,6 +270,20 @@ namespace QuanoTro
         //wydruk 
         private void printDocument1_PrintPage(object sender, PrintPageEventArgs e)
         {
+            // Mono leaves out OriginAtMargins and hands every page the same printer Graphics. On its
+            // PostScript printer, whose Graphics has the printer's resolution where a preview page
+            // has the screen's, text also takes 1/100 inch units for points while lines convert
+            // them; drawing in points with the world scaled by 72/100 puts both where they belong.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                e.Graphics.ResetTransform();
+                e.Graphics.TranslateTransform(e.MarginBounds.X, e.MarginBounds.Y);
+                if (e.Graphics.DpiX == e.PageSettings.PrinterResolution.X)
+                {
+                    e.Graphics.PageUnit = GraphicsUnit.Point;
+                    e.Graphics.ScaleTransform(0.72f, 0.72f, MatrixOrder.Append);
+                }
+            }
             // Only type 0, the grid print that prepare selects, draws the grid here; the watermark
             // below is drawn for every type.
             if (print_type == 0)
@@ -418,6 +435,7 @@ namespace QuanoTro
             g = e.Graphics;
             _font = f;
             dataGridView1 = grid;
+            makePens(grid.GridColor);
             rect = e.MarginBounds;
             float h = e.Graphics.MeasureString("Dy", _font).Height;
             lineH = (int)((h) + (h * 0.5f));
@@ -834,11 +852,8 @@ namespace QuanoTro
 
         }
 
-        /// <summary>
-        /// Resets the page and row counters and selects grid printing; it must run before each job
-        /// because the counters carry over between pages.
-        /// </summary>
-        private void prepare(Color gc)
+        //pióra linii siatki, z ustawień szerokości i kolorów
+        private void makePens(Color gc)
         {
             hPen = new Pen(Color.Black, (float)printer.horizontalLineWidth);
             vPen = new Pen(Color.Black, (float)printer.verticalLineWidth);
@@ -848,6 +863,15 @@ namespace QuanoTro
                 hPen = new Pen(gc, (float)printer.horizontalLineWidth);
                 vPen = new Pen(gc, (float)printer.verticalLineWidth);
             }
+        }
+
+        /// <summary>
+        /// Resets the page and row counters and selects grid printing; it must run before each job
+        /// because the counters carry over between pages.
+        /// </summary>
+        private void prepare(Color gc)
+        {
+            makePens(gc);
 
             string s = printer.drukarka_nazwa;
             if (printer.drukarka_default)
@@ -879,9 +903,16 @@ namespace QuanoTro
                 Log.Add("[DRUKOWANIE] z podglądem");
                 if (printDialog1.ShowDialog() == DialogResult.OK)
                 {
+                    // Mono's preview keeps a status-dialog controller it finds on the document, as
+                    // the print dialog leaves one, and so prints instead; it wraps its own preview
+                    // controller around a plain one, which is put back for the print.
+                    PrintController toPrinter = printDocument1.PrintController;
+                    printDocument1.PrintController = new PreviewPrintController();
                     // The preview draws the pages through PrintPage; the real print starts only
                     // after the preview is closed with OK.
-                    if (printPreviewDialog1.ShowDialog() == DialogResult.OK)
+                    DialogResult previewed = printPreviewDialog1.ShowDialog();
+                    printDocument1.PrintController = toPrinter;
+                    if (previewed == DialogResult.OK)
                     {
                         printDocument1.Print();
                     }
