@@ -25,7 +25,7 @@ namespace QuanoTro.Tests
             return g;
         }
 
-        private static string run(string file, string args)
+        internal static string run(string file, string args)
         {
             using (var p = Process.Start(new ProcessStartInfo(file, args) { RedirectStandardOutput = true, UseShellExecute = false }))
             {
@@ -36,7 +36,7 @@ namespace QuanoTro.Tests
         }
 
         // Prints through the PDF queue and gives the file it writes, once pdfinfo can read it.
-        private static string printToPdf(Action print)
+        internal static string printToPdf(Action print)
         {
             string outDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
             printer.drukarka_default = false;
