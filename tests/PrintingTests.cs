@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
@@ -62,8 +63,9 @@ namespace QuanoTro.Tests
         {
             string title = "Report " + Guid.NewGuid().ToString("N").Substring(0, 8);
             var g = grid(100);
+            var font = new Font("Arial", 10);
 
-            string pdf = printToPdf(() => printer.print(false, false, title, ref g, new Font("Arial", 10), false, true, true));
+            string pdf = printToPdf(() => printer.print(false, false, title, ref g, font, false, true, true));
 
             Assert.Matches(@"Pages:\s+3\n", run("pdfinfo", pdf));
             string text = run("pdftotext", pdf + " -");
@@ -74,6 +76,17 @@ namespace QuanoTro.Tests
             var pageWords = Regex.Matches(run("pdftotext", "-bbox " + pdf + " -"), @"yMin=""([\d.]+)""[^>]*>Page<");
             Assert.Equal(3, pageWords.Count);
             Assert.Single(pageWords.Cast<Match>().Select(m => m.Groups[1].Value).Distinct());
+
+            // Printing again from the preview runs the same document once more, from page 1.
+            var document = (PrintDocument)typeof(_do_not_use_directly).GetField("printDocument1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(printer._printer);
+            var preview = new PreviewPrintController();
+            document.PrintController = preview;
+            document.Print();
+            Assert.Equal(3, preview.GetPreviewPageInfo().Length);
+
+            // Releasing the printer leaves the caller's font usable.
+            printer.Dispose();
+            Assert.True(font.GetHeight() > 0);
         }
 
         [Fact]

@@ -256,6 +256,8 @@ namespace QuanoTro
 
             printPreviewDialog1.Document = printDocument1;
             printDocument1.PrintPage += new PrintPageEventHandler(printDocument1_PrintPage);
+            // Each run, the preview's and the print after it, starts again from the first row.
+            printDocument1.BeginPrint += (sender, e) => { curr_page = printer.start_page; curr_row = 0; };
 
             printPreviewDialog1.Width = 1200;
             printPreviewDialog1.Height = 800;
@@ -1003,7 +1005,7 @@ namespace QuanoTro
             printDocument1?.Dispose();
             printDocument1 = null;
 
-            _font?.Dispose();
+            // The font is the caller's, who may still draw with it, so it is only let go.
             _font = null;
             /* g – obiekt Graphics NIE powinien być dispose’owany */
         }
