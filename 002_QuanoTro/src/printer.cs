@@ -125,8 +125,9 @@ namespace QuanoTro
 
             // Must be set before paper sizes are listed, because PaperSizes belongs to the
             // selected printer.
-            // With no name stored the document keeps the system's default printer.
-            if (nazwa != "")
+            // With no name stored, or the default printer chosen, the document keeps the system's
+            // default printer, as prepare does.
+            if (nazwa != "" && !drukarka_default)
                 printDocument1.PrinterSettings.PrinterName = nazwa;//używana drukarka 
 
             //paperType
@@ -346,7 +347,7 @@ namespace QuanoTro
             {
                 string t = tekst;
                 // Drops characters from the end until the text plus one dot fits the width.
-                while (g.MeasureString(tekst + ".", myfont).Width > width)
+                while (tekst.Length > 0 && g.MeasureString(tekst + ".", myfont).Width > width)
                     tekst = tekst.Remove(tekst.Length - 1);
 
                 // Dots are added only when more than one character was removed; otherwise the full
@@ -394,7 +395,7 @@ namespace QuanoTro
             if (txt_width > width)
             {
                 string t = tekst;
-                while (g.MeasureString(tekst + ".", myfont).Width > width)
+                while (tekst.Length > 0 && g.MeasureString(tekst + ".", myfont).Width > width)
                     tekst = tekst.Remove(tekst.Length - 1);
 
                 if (tekst.Length + 1 < t.Length)
@@ -422,7 +423,8 @@ namespace QuanoTro
                     break;
             }
 
-            g.DrawString(tekst, myfont, new SolidBrush(C), x1, y);
+            using var brush = new SolidBrush(C);
+            g.DrawString(tekst, myfont, brush, x1, y);
         }
 
         /// <summary>
@@ -573,7 +575,8 @@ namespace QuanoTro
                             if (bc == Color.White)
                                 bc = dRow.Cells[0].Style.BackColor;
 
-                            g.FillRectangle(new SolidBrush(bc), columnPosition, rowPosition, firstColumn, lineH);
+                            using var fill = new SolidBrush(bc);
+                            g.FillRectangle(fill, columnPosition, rowPosition, firstColumn, lineH);
                         }
 
                         if (printer.useVerticalLines)
@@ -600,7 +603,8 @@ namespace QuanoTro
                                         if (bc == Color.White)
                                             bc = dRow.Cells[i].Style.BackColor;
 
-                                        g.FillRectangle(new SolidBrush(bc), columnPosition, rowPosition, dRow.Cells[i].Size.Width, lineH);
+                                        using var fill = new SolidBrush(bc);
+                                        g.FillRectangle(fill, columnPosition, rowPosition, dRow.Cells[i].Size.Width, lineH);
                                     }
                                 }
                                 if (printer.useVerticalLines)
@@ -675,7 +679,7 @@ namespace QuanoTro
                                         g.DrawRectangle(Pens.Black, check, rowCheck, 10, 10);
                                         if (Convert.ToBoolean(value))
                                         {
-                                            Pen penCheck = new Pen(Color.Black, 2);
+                                            using Pen penCheck = new Pen(Color.Black, 2);
                                             g.DrawLine(penCheck, check + 2, rowCheck + 5, check + 5, rowCheck + 8);
                                             g.DrawLine(penCheck, check + 8, rowCheck + 3, check + 5, rowCheck + 8);
                                         }
@@ -857,11 +861,15 @@ namespace QuanoTro
         //pióra linii siatki, z ustawień szerokości i kolorów
         private void makePens(Color gc)
         {
+            hPen?.Dispose();
+            vPen?.Dispose();
             hPen = new Pen(Color.Black, (float)printer.horizontalLineWidth);
             vPen = new Pen(Color.Black, (float)printer.verticalLineWidth);
             // With colours on, the grid lines take the grid's own line colour instead of black.
             if (printer.useColors)
             {
+                hPen.Dispose();
+                vPen.Dispose();
                 hPen = new Pen(gc, (float)printer.horizontalLineWidth);
                 vPen = new Pen(gc, (float)printer.verticalLineWidth);
             }
@@ -969,6 +977,13 @@ namespace QuanoTro
                 {
                     if (printDialog1.ShowDialog() == DialogResult.OK)
                         printDocument1.Print();
+                    else if (pNow != null && pNow.IsDisposed == false)
+                    {
+                        // Nothing prints, so the progress window shown above closes.
+                        pNow.working = false;
+                        pNow.Close();
+                        pNow = null;
+                    }
                 }
                 else
                 {
