@@ -53,7 +53,7 @@ namespace QuanoTro
             set
             {
                 _drukarka_default = value;
-                Config.WriteValue(Config.machine(Section), "UseDefaultPrinter", (object)_drukarka_default);
+                Config.WriteValue(Config.machine(Section), "UseDefaultPrinter", _drukarka_default);
             }
             get
             {
@@ -84,7 +84,7 @@ namespace QuanoTro
             set
             {
                 _drukarka_nazwa = value;
-                Config.WriteValue(Config.machine(Section), "PrinterName", (object)_drukarka_nazwa);
+                Config.WriteValue(Config.machine(Section), "PrinterName", _drukarka_nazwa);
             }
             get
             {
@@ -302,8 +302,8 @@ namespace QuanoTro
                 // A row is 1.5 times the text height and the text is shifted down by half the
                 // spare space; for h = 20, lineH = 30 and lOfs = 5, so the text sits in the middle
                 // of the row.
-                lineH = (int)((h) + (h * 0.5f));
-                lOfs = (int)Math.Abs((((float)h) - ((float)lineH)) / 2.0f);
+                lineH = (int)(h + (h * 0.5f));
+                lOfs = (int)Math.Abs((h - lineH) / 2.0f);
                 // Each call draws one page and returns whether rows remain; the row and page
                 // counters carry over between calls.
                 e.HasMorePages = DrawDataGridView(0);
@@ -360,7 +360,6 @@ namespace QuanoTro
                 txt_width = g.MeasureString(tekst, myfont).Width;
 
             }
-            float h = g.MeasureString(tekst, myfont).Width;
 
             switch (type)
             {
@@ -405,7 +404,6 @@ namespace QuanoTro
 
                 txt_width = g.MeasureString(tekst, myfont).Width;
             }
-            float h = g.MeasureString(tekst, myfont).Width;
 
             switch (type)
             {
@@ -442,8 +440,8 @@ namespace QuanoTro
             makePens(grid.GridColor);
             rect = e.MarginBounds;
             float h = e.Graphics.MeasureString("Dy", _font).Height;
-            lineH = (int)((h) + (h * 0.5f));
-            lOfs = (int)Math.Abs((((float)h) - ((float)lineH)) / 2.0f);
+            lineH = (int)(h + (h * 0.5f));
+            lOfs = (int)Math.Abs((h - lineH) / 2.0f);
             e.HasMorePages = DrawDataGridView(startOfset);
             return e.HasMorePages;
         }
@@ -582,7 +580,7 @@ namespace QuanoTro
                         if (printer.useVerticalLines)
                             g.DrawLine(vPen, new Point(columnPosition, rowPosition), new Point(columnPosition, rowPosition + lineH));
 
-                        g.DrawString(Convert.ToString(j + 1), _font, Brushes.Black, (float)columnPosition + vl, (float)rowPosition + lOfs);
+                        g.DrawString(Convert.ToString(j + 1), _font, Brushes.Black, columnPosition + vl, rowPosition + lOfs);
                         columnPosition = columnPosition + firstColumn;
                     }
 
@@ -684,7 +682,7 @@ namespace QuanoTro
                                             g.DrawLine(penCheck, check + 8, rowCheck + 3, check + 5, rowCheck + 8);
                                         }
                                     }
-                                    else if (value is System.Drawing.Image)
+                                    else if (value is Image)
                                     {
                                         Image img = (Image)value;
                                         if (img != null)
@@ -756,8 +754,8 @@ namespace QuanoTro
                             else
                             {
                                 //nie będzie stron więcej niż 1
-                                double wiersze = (double)((rect.Height - 40) * (j + 1) / rowPosition);
-                                pages = (int)((double)(dataGridView1.Rows.Count - 1) / wiersze);
+                                double wiersze = (rect.Height - 40) * (j + 1) / rowPosition;
+                                pages = (int)((dataGridView1.Rows.Count - 1) / wiersze);
                             }
                             //zmiana 20211020 uwzględnię rozpoznawanie przejścia w nową stronę
                             if (printer.detectPageBreaks)
